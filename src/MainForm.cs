@@ -872,7 +872,7 @@ namespace Velravex
     static void Main() 
     {
       string CurrPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
-      int pos = CurrPath.LastIndexOf( "\\" );
+      int pos = CurrPath.LastIndexOf( Path.DirectorySeparatorChar );
       if( pos >= 0 ){
         string dir = CurrPath.Substring( 0, pos + 1 );
         string langdir = dir + "languages\\";
@@ -2060,7 +2060,7 @@ namespace Velravex
             }
             // Cuts the executable's file name off its path so that the sibling folders can be
             // appended.
-            int i = strDir.LastIndexOf( '\\' );
+            int i = strDir.LastIndexOf( Path.DirectorySeparatorChar );
             strDir = strDir.Substring( 0, i + 1 );
             strDir += "languages\\";
 
@@ -2080,7 +2080,7 @@ namespace Velravex
             if( strDir2[strDir2.Length-1] == '\\' ){
               strDir2 = strDir2.Substring( 0, strDir2.Length - 1 );
             }
-            i = strDir2.LastIndexOf( '\\' );
+            i = strDir2.LastIndexOf( Path.DirectorySeparatorChar );
             strDir2 = strDir2.Substring( 0, i + 1 );
             strDir2 += "manuals\\";
 
@@ -2162,7 +2162,7 @@ namespace Velravex
     private void menuItemDisplayHelp_Click(object sender, System.EventArgs e)
     {
       string CurrPath = System.Reflection.Assembly.GetExecutingAssembly().Location;
-      int pos = CurrPath.LastIndexOf( "\\" );
+      int pos = CurrPath.LastIndexOf( Path.DirectorySeparatorChar );
       if( pos >= 0 ){
         string dir = CurrPath.Substring( 0, pos + 1 );
         string manual = dir + "manuals\\help_";
