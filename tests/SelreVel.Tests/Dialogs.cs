@@ -1,0 +1,152 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Reflection;
+using System.Windows.Forms;
+using Microsoft.Win32;
+using Velravex;
+using Xunit;
+
+namespace SelreVel.Tests
+{
+  /// <summary>
+  /// Answers the modal dialogs a job opens, in order, from a timer on the test's thread: a
+  /// DialogResult closes a message box, a string is typed into MasterKeyForm or chosen in the
+  /// folder dialog. Shown lists each message text or dialog title; a dialog with no answer left is
+  /// cancelled.
+  /// </summary>
+  public class Dialogs : IDisposable
+  {
+    public ArrayList Shown = new ArrayList();
+    private Queue m_Answers;
+    private Timer m_Timer = new Timer();
+
+    public Dialogs( params object[] answers )
+    {
+      m_Answers = new Queue( answers );
+      m_Timer.Interval = 50;
+      m_Timer.Tick += new EventHandler( Tick );
+      m_Timer.Start();
+    }
+
+    private void Tick( object sender, EventArgs e )
+    {
+      foreach( Form form in Application.OpenForms ){
+        if( !form.Modal || !form.Visible ){
+          continue;
+        }
+        object answer = m_Answers.Count > 0 ? m_Answers.Dequeue() : DialogResult.Cancel;
+        FieldInfo text = form.GetType().GetField( "msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance );
+        if( text != null ){
+          Shown.Add( text.GetValue( form ) );
+          form.DialogResult = (DialogResult)answer;
+          return;
+        }
+        Shown.Add( form.Text );
+        if( answer is DialogResult ){
+          form.DialogResult = (DialogResult)answer;
+        }else if( form is MasterKeyForm ){
+          ((TextBox)Test.Field( form, "textBoxMasterKey" )).Text = (string)answer;
+          ((Button)form.AcceptButton).PerformClick();
+        }else{
+          FolderBrowserDialog dialog = (FolderBrowserDialog)Test.Field( form, "owner" );
+          dialog.SelectedPath = (string)answer;
+          foreach( Control c in form.Controls ){
+            if( c.Text == "OK" ){
+              ((Button)c).PerformClick();
+            }
+          }
+        }
+        return;
+      }
+    }
+
+    public void Dispose()
+    {
+      m_Timer.Dispose();
+    }
+  }
+
+  /// <summary>
+  /// Base of every test: languages loaded from beside the exe in English, the program's registry
+  /// values cleared for the test and put back afterwards, a temporary folder.
+  /// </summary>
+  public class Test : IDisposable
+  {
+    public static string[] Values = { "LastSDLocation", "LastBackupLocation", "Language" };
+    public static string   ExeDir = Path.GetDirectoryName( typeof(MainForm).Assembly.Location );
+    private Hashtable m_Saved = new Hashtable();
+    public  string    m_Dir;
+
+    public Test()
+    {
+      RegistryKey key = Settings();
+      for( int i = 0; i < Values.Length; i++ ){
+        m_Saved[Values[i]] = key.GetValue( Values[i] );
+        key.DeleteValue( Values[i], false );
+      }
+      key.Close();
+      MainForm.GetResourceManager().Load( Path.Combine( ExeDir, "languages" ) );
+      MainForm.SetResourceLanguage( "EN" );
+      m_Dir = Path.Combine( Path.GetTempPath(), "selrevel-" + Guid.NewGuid().ToString( "N" ) );
+      Directory.CreateDirectory( m_Dir );
+    }
+
+    public virtual void Dispose()
+    {
+      RegistryKey key = Settings();
+      for( int i = 0; i < Values.Length; i++ ){
+        if( m_Saved[Values[i]] != null ){
+          key.SetValue( Values[i], m_Saved[Values[i]] );
+        }else{
+          key.DeleteValue( Values[i], false );
+        }
+      }
+      key.Close();
+      Directory.Delete( m_Dir, true );
+    }
+
+    public static RegistryKey Settings()
+    {
+      return Registry.CurrentUser.CreateSubKey( "software\\velravex\\SelreVel" );
+    }
+
+    public static string Tr( string key )
+    {
+      return MainForm.GetResourceManager().Translate( key, MainForm.g_Language );
+    }
+
+    public static object Field( object o, string name )
+    {
+      return o.GetType().GetField( name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance ).GetValue( o );
+    }
+
+    public static object Call( object o, string name, params object[] args )
+    {
+      Type type = o.GetType();
+      while( type.GetMethod( name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly ) == null ){
+        type = type.BaseType;
+      }
+      return type.GetMethod( name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly ).Invoke( o, args );
+    }
+
+    /// <summary>
+    /// Clicks a menu item, button or link of the form, answering its dialogs; returns what they showed.
+    /// </summary>
+    public static ArrayList Click( Form form, string control, params object[] answers )
+    {
+      using( Dialogs dialogs = new Dialogs( answers ) ){
+        object c = Field( form, control );
+        if( c is MenuItem ){
+          ((MenuItem)c).PerformClick();
+        }else if( c is LinkLabel ){
+          LinkLabel link = (LinkLabel)c;
+          Call( link, "OnLinkClicked", new LinkLabelLinkClickedEventArgs( link.Links[0] ) );
+        }else{
+          ((Button)c).PerformClick();
+        }
+        return dialogs.Shown;
+      }
+    }
+  }
+}
