@@ -9,10 +9,12 @@ using Xunit;
 
 namespace SelreVel.Tests
 {
+  public delegate void Answer( Form form );
+
   /// <summary>
   /// Answers the modal dialogs a job opens, in order, from a timer on the test's thread: a
   /// DialogResult closes a message box, a string is typed into MasterKeyForm or chosen in the
-  /// folder dialog. Shown lists each message text or dialog title; a dialog with no answer left is
+  /// folder dialog, an Answer does what it says. Shown lists each message text or dialog title; a dialog with no answer left is
   /// cancelled.
   /// </summary>
   public class Dialogs : IDisposable
@@ -43,7 +45,9 @@ namespace SelreVel.Tests
           return;
         }
         Shown.Add( form.Text );
-        if( answer is DialogResult ){
+        if( answer is Answer ){
+          ((Answer)answer)( form );
+        }else if( answer is DialogResult ){
           form.DialogResult = (DialogResult)answer;
         }else if( form is MasterKeyForm ){
           ((TextBox)Test.Field( form, "textBoxMasterKey" )).Text = (string)answer;
@@ -77,6 +81,7 @@ namespace SelreVel.Tests
     public static string   ExeDir = Path.GetDirectoryName( typeof(MainForm).Assembly.Location );
     private Hashtable m_Saved = new Hashtable();
     public  string    m_Dir;
+    public  MainForm  m_Form;
 
     public Test()
     {
@@ -92,8 +97,35 @@ namespace SelreVel.Tests
       Directory.CreateDirectory( m_Dir );
     }
 
-    public virtual void Dispose()
+    /// <summary>
+    /// Shows the main window as Main does, answering the dialogs its Load opens.
+    /// </summary>
+    public ArrayList Open( params object[] answers )
     {
+      using( Dialogs dialogs = new Dialogs( answers ) ){
+        m_Form = new MainForm();
+        m_Form.Show();
+        return dialogs.Shown;
+      }
+    }
+
+    /// <summary>
+    /// Closes the main window as the user does, answering the dialogs its closing opens.
+    /// </summary>
+    public ArrayList Close( params object[] answers )
+    {
+      using( Dialogs dialogs = new Dialogs( answers ) ){
+        m_Form.Close();
+        m_Form = null;
+        return dialogs.Shown;
+      }
+    }
+
+    public void Dispose()
+    {
+      if( m_Form != null ){
+        Close( DialogResult.No );
+      }
       RegistryKey key = Settings();
       for( int i = 0; i < Values.Length; i++ ){
         if( m_Saved[Values[i]] != null ){
