@@ -1470,6 +1470,7 @@ namespace Velravex
           MessageBox.Show( GetResourceManager().Translate( "MSG_SAVED", g_Language ),
                            GetResourceManager().Translate( "APP_TITLE", g_Language ) );
           m_DataModified = false;
+          UI_UpdateBackupLocation();
         }
         return true;
       }else{
@@ -1571,7 +1572,6 @@ namespace Velravex
                              GetResourceManager().Translate( "APP_TITLE", g_Language ) );
             return false;
           }else{
-            listView.Items.Clear();
             int curr = 0;
             int start = 0;
             int end   = 0;
@@ -1585,6 +1585,7 @@ namespace Velravex
                                GetResourceManager().Translate( "APP_TITLE", g_Language ) );
               return false;
             }
+            listView.Items.Clear();
             m_MasterKey = DWORDToKeyString( Key );
             m_MasterKey = m_MasterKey.Trim();
 

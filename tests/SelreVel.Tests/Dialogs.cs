@@ -97,6 +97,41 @@ namespace SelreVel.Tests
       Directory.CreateDirectory( m_Dir );
     }
 
+    public ListView Grid { get{ return (ListView)Field( m_Form, "listView" ); } }
+
+    public TextBox Box( string name )
+    {
+      return (TextBox)Field( m_Form, name );
+    }
+
+    public void Type( string first, string last, string company, string key, string retype )
+    {
+      Box( "textBoxFirstName" ).Text   = first;
+      Box( "textBoxLastName" ).Text    = last;
+      Box( "textBoxCompanyName" ).Text = company;
+      Box( "textBoxKey" ).Text         = key;
+      Box( "textBoxRetypeKey" ).Text   = retype;
+    }
+
+    /// <summary>
+    /// Opens the window with master key 1234 and the rows given as first name and key.
+    /// </summary>
+    public void OpenWith( params string[] rows )
+    {
+      Open();
+      Click( m_Form, "menuItemSetMasterCode", "1234" );
+      for( int i = 0; i < rows.Length; i += 2 ){
+        Type( rows[i], "Last", "Company", rows[i + 1], rows[i + 1] );
+        Click( m_Form, "buttonSaveRecord" );
+      }
+    }
+
+    public string Row( int index )
+    {
+      ListViewItem item = Grid.Items[index];
+      return item.SubItems[1].Text + "," + item.SubItems[2].Text + "," + item.SubItems[3].Text + "," + item.Tag + "," + item.ImageIndex;
+    }
+
     /// <summary>
     /// Shows the main window as Main does, answering the dialogs its Load opens.
     /// </summary>
@@ -141,6 +176,13 @@ namespace SelreVel.Tests
     public static RegistryKey Settings()
     {
       return Registry.CurrentUser.CreateSubKey( "software\\velravex\\SelreVel" );
+    }
+
+    public static void RegistryValue( string name, string value )
+    {
+      RegistryKey key = Settings();
+      key.SetValue( name, value );
+      key.Close();
     }
 
     public static string Tr( string key )

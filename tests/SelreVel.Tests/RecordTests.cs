@@ -9,41 +9,6 @@ namespace SelreVel.Tests
 {
   public class RecordTests : Test
   {
-    private ListView Grid { get{ return (ListView)Field( m_Form, "listView" ); } }
-
-    private TextBox Box( string name )
-    {
-      return (TextBox)Field( m_Form, name );
-    }
-
-    private void Type( string first, string last, string company, string key, string retype )
-    {
-      Box( "textBoxFirstName" ).Text   = first;
-      Box( "textBoxLastName" ).Text    = last;
-      Box( "textBoxCompanyName" ).Text = company;
-      Box( "textBoxKey" ).Text         = key;
-      Box( "textBoxRetypeKey" ).Text   = retype;
-    }
-
-    /// <summary>
-    /// Opens the window with master key 1234 and the rows given as first name and key.
-    /// </summary>
-    private void OpenWith( params string[] rows )
-    {
-      Open();
-      Click( m_Form, "menuItemSetMasterCode", "1234" );
-      for( int i = 0; i < rows.Length; i += 2 ){
-        Type( rows[i], "Last", "Company", rows[i + 1], rows[i + 1] );
-        Click( m_Form, "buttonSaveRecord" );
-      }
-    }
-
-    private string Row( int index )
-    {
-      ListViewItem item = Grid.Items[index];
-      return item.SubItems[1].Text + "," + item.SubItems[2].Text + "," + item.SubItems[3].Text + "," + item.Tag + "," + item.ImageIndex;
-    }
-
     [Fact]
     public void SetMasterKeyRejectsAShortKeyAndAcceptsAValidOne()
     {
