@@ -38,6 +38,10 @@ namespace SelreVel.Tests
           continue;
         }
         object answer = m_Answers.Count > 0 ? m_Answers.Dequeue() : DialogResult.Cancel;
+        if( answer is Answer ){
+          ((Answer)answer)( form );
+          return;
+        }
         FieldInfo text = form.GetType().GetField( "msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance );
         if( text != null ){
           Shown.Add( text.GetValue( form ) );
@@ -45,9 +49,7 @@ namespace SelreVel.Tests
           return;
         }
         Shown.Add( form.Text );
-        if( answer is Answer ){
-          ((Answer)answer)( form );
-        }else if( answer is DialogResult ){
+        if( answer is DialogResult ){
           form.DialogResult = (DialogResult)answer;
         }else if( form is MasterKeyForm ){
           ((TextBox)Test.Field( form, "textBoxMasterKey" )).Text = (string)answer;

@@ -53,7 +53,7 @@ namespace SelreVel.Tests
         form.DialogResult = DialogResult.OK;
       };
       Open();
-      Assert.Equal( new object[]{ Tr( "MK_TITLE" ), Tr( "MSG_MK_INVALID" ) }, Click( m_Form, "menuItemSetMasterCode", leadingSpace ).ToArray() );
+      Assert.Equal( new object[]{ Tr( "MSG_MK_INVALID" ) }, Click( m_Form, "menuItemSetMasterCode", leadingSpace ).ToArray() );
       Assert.False( okForSpace );
       Assert.True( okForEmpty );
       Assert.Equal( Tr( "ACTIONS_MKINVALID_MKCREATE" ), ((LinkLabel)Field( m_Form, "linkLabelMasterKey" )).Text );
