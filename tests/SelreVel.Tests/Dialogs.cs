@@ -199,11 +199,7 @@ namespace SelreVel.Tests
 
     public static object Call( object o, string name, params object[] args )
     {
-      Type type = o.GetType();
-      while( type.GetMethod( name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly ) == null ){
-        type = type.BaseType;
-      }
-      return type.GetMethod( name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly ).Invoke( o, args );
+      return o.GetType().GetMethod( name, BindingFlags.NonPublic | BindingFlags.Instance ).Invoke( o, args );
     }
 
     /// <summary>

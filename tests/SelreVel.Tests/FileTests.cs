@@ -91,7 +91,7 @@ namespace SelreVel.Tests
       Assert.Equal( new object[]{ "Browse For Folder", Tr( "MSG_STRANGE_SDLOCATION" ), Tr( "MSG_SAVED" ) }, Click( m_Form, "menuItemSaveToSD", m_Dir, DialogResult.Yes, DialogResult.OK ).ToArray() );
       Assert.Equal( 240, File.ReadAllBytes( Codes( m_Dir ) ).Length );
       Assert.True( File.Exists( Meta( m_Dir ) ) );
-      Click( m_Form, "linkLabelSaveToSDCard", m_Dir, DialogResult.No );
+      Assert.Equal( new object[]{ "Browse For Folder", Tr( "MSG_STRANGE_SDLOCATION" ) }, Click( m_Form, "linkLabelSaveToSDCard", m_Dir, DialogResult.No ).ToArray() );
     }
 
     [Fact]
