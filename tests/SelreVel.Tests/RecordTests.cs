@@ -40,23 +40,26 @@ namespace SelreVel.Tests
     }
 
     [Fact]
-    public void MasterKeyRulesRejectLeadingWhitespaceAndNonDigits()
+    public void MasterKeyDialogShowsTheKeyAndRejectsLeadingWhitespaceAndNonDigits()
     {
+      string shown = null;
       bool okForSpace = true, okForEmpty = false;
       Answer leadingSpace = delegate( Form form ){
         TextBox box = (TextBox)Field( form, "textBoxMasterKey" );
+        shown = box.Text;
         box.Text = " 1234";
         okForSpace = ((Button)form.AcceptButton).Enabled;
         box.Text = "";
         okForEmpty = ((Button)form.AcceptButton).Enabled;
-        ((MasterKeyForm)form).m_MasterKey = " 1234";
+        ((MasterKeyForm)form).m_MasterKey = " 5678";
         form.DialogResult = DialogResult.OK;
       };
-      Open();
+      OpenWith();
       Assert.Equal( new object[]{ Tr( "MSG_MK_INVALID" ) }, Click( m_Form, "menuItemSetMasterCode", leadingSpace ).ToArray() );
+      Assert.Equal( "1234", shown );
       Assert.False( okForSpace );
       Assert.True( okForEmpty );
-      Assert.Equal( Tr( "ACTIONS_MKINVALID_MKCREATE" ), ((LinkLabel)Field( m_Form, "linkLabelMasterKey" )).Text );
+      Assert.Equal( 4, Box( "textBoxKey" ).MaxLength );
     }
 
     [Fact]
