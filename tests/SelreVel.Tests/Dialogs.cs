@@ -13,9 +13,9 @@ namespace SelreVel.Tests
 
   /// <summary>
   /// Answers the modal dialogs a job opens, in order, from a timer on the test's thread: a
-  /// DialogResult closes a message box, a string is typed into MasterKeyForm or chosen in the
-  /// folder dialog, an Answer does what it says. Shown lists each message text or dialog title; a dialog with no answer left is
-  /// cancelled.
+  /// DialogResult closes it, a string is typed into MasterKeyForm or chosen in the folder dialog,
+  /// an Answer does what it says. Shown lists each message text or dialog title; a dialog with no
+  /// answer left is cancelled.
   /// </summary>
   public class Dialogs : IDisposable
   {
@@ -43,12 +43,7 @@ namespace SelreVel.Tests
           return;
         }
         FieldInfo text = form.GetType().GetField( "msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance );
-        if( text != null ){
-          Shown.Add( text.GetValue( form ) );
-          form.DialogResult = (DialogResult)answer;
-          return;
-        }
-        Shown.Add( form.Text );
+        Shown.Add( text != null ? text.GetValue( form ) : form.Text );
         if( answer is DialogResult ){
           form.DialogResult = (DialogResult)answer;
         }else if( form is MasterKeyForm ){
