@@ -47,6 +47,24 @@ namespace SelreVel.Tests
       Assert.Equal( File.ReadAllBytes( typeof(MainForm).Assembly.Location ), File.ReadAllBytes( Path.Combine( m_Dir, "bin", "SelreVel.exe" ) ) );
       Assert.Equal( new string[]{ "DE.txt", "EN.txt" }, Names( Path.Combine( m_Dir, "bin", "languages" ) ) );
       Assert.Equal( new string[]{ "help_EN.pdf" }, Names( Path.Combine( m_Dir, "bin", "manuals" ) ) );
+
+      AppDomainSetup setup = new AppDomainSetup();
+      setup.ApplicationBase = Path.Combine( m_Dir, "bin" );
+      AppDomain card = AppDomain.CreateDomain( "card", null, setup );
+      CardReader reader = (CardReader)card.CreateInstanceFromAndUnwrap( typeof(CardReader).Assembly.Location, typeof(CardReader).FullName );
+      Assert.Equal( "ImageListStreamer", reader.Read( Path.Combine( setup.ApplicationBase, "SelreVel.exe" ), "imageListGrid.ImageStream" ) );
+      AppDomain.Unload( card );
+    }
+
+    /// <summary>
+    /// Reads a window resource of the copy on the card, in a domain that sees only the card's files.
+    /// </summary>
+    public class CardReader : MarshalByRefObject
+    {
+      public string Read( string exe, string name )
+      {
+        return new System.Resources.ResourceManager( "Velravex.MainForm", System.Reflection.Assembly.LoadFrom( exe ) ).GetObject( name ).GetType().Name;
+      }
     }
 
     private static string[] Names( string dir )
