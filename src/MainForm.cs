@@ -1086,7 +1086,7 @@ namespace Velravex
     private void UI_UpdateBackupLocation()
     {
       bool bBackupIsValid = false;
-      if( m_LastBackupLocation.Length > 0 )
+      if( m_LastBackupLocation.Length > 0 && Directory.Exists( m_LastBackupLocation ) )
       {
         string[] strFile = Directory.GetFiles( m_LastBackupLocation, "codes.sec" );
         if( strFile.Length > 0 ){
@@ -1844,7 +1844,7 @@ namespace Velravex
 
       // If the remembered backup folder still holds codes.sec, the user is offered to reload it
       // without browsing.
-      if( m_LastBackupLocation.Length > 0 ){
+      if( m_LastBackupLocation.Length > 0 && Directory.Exists( m_LastBackupLocation ) ){
         string[] strFile = Directory.GetFiles( m_LastBackupLocation, "codes.sec" );
         if( strFile.Length > 0 )
         {

@@ -150,6 +150,11 @@ namespace SelreVel.Tests
       Close();
       Assert.Equal( new object[]{ Tr( "MSG_RELOAD_BACKUP" ), Tr( "MSG_MK_ENTERKEYFORFILE" ) }, Open( DialogResult.Yes, "1234" ).ToArray() );
       Assert.Equal( "Zoë,Last,Company,0123,0", Row( 1 ) );
+
+      Close();
+      RegistryValue( "LastBackupLocation", Path.Combine( m_Dir, "gone" ) );
+      Assert.Empty( Open() );
+      Assert.Equal( Tr( "ACTIONS_BACKUPINVALID_SAVEBACKUP" ), ((LinkLabel)Field( m_Form, "linkLabelCreateBackup" )).Text );
     }
 
     [Fact]
