@@ -1785,6 +1785,7 @@ namespace Velravex
           ClearAllKeys();
         }
         m_MasterKey = MKfrm.m_MasterKey;
+        m_DataModified = true;
         UI_UpdateMasterKey();
         UI_UpdateBackupLocation();
         UI_UpdateGrid();
@@ -1950,6 +1951,7 @@ namespace Velravex
     {
       for( int i = listView.SelectedItems.Count-1; i >= 0; i-- ){
         listView.Items.Remove( listView.SelectedItems[i] );
+        m_DataModified = true;
       }
       UI_UpdateEditPanel();
     }

@@ -32,10 +32,12 @@ namespace SelreVel.Tests
       Assert.Equal( 4, Box( "textBoxKey" ).MaxLength );
       Assert.Equal( "Anna,Last,Company,5678,0", Row( 0 ) );
 
+      Click( m_Form, "menuItemBackup", m_Dir, DialogResult.OK );
       Click( m_Form, "menuItemSetMasterCode", "123456", DialogResult.Yes );
       Assert.Equal( 6, Box( "textBoxKey" ).MaxLength );
       Assert.Equal( "Anna,Last,Company,,1", Row( 0 ) );
       Assert.Equal( Color.Red, Grid.Items[0].ForeColor );
+      Assert.Equal( new object[]{ Tr( "MSG_DATA_MODIFIED_SAVE" ) }, Close( DialogResult.No ).ToArray() );
     }
 
     [Fact]
@@ -125,6 +127,7 @@ namespace SelreVel.Tests
       Click( m_Form, "buttonDelete" );
       Assert.Equal( "Bob", Grid.Items[0].SubItems[1].Text );
 
+      Click( m_Form, "menuItemBackup", m_Dir, DialogResult.OK );
       Grid.Items[0].Selected = true;
       Grid.Items[1].Selected = true;
       Assert.False( Box( "textBoxFirstName" ).Enabled );
@@ -132,6 +135,7 @@ namespace SelreVel.Tests
       Click( m_Form, "menuItemDeleteItem" );
       Assert.Empty( Grid.Items );
       Assert.True( Box( "textBoxFirstName" ).Enabled );
+      Assert.Equal( new object[]{ Tr( "MSG_DATA_MODIFIED_SAVE" ) }, Close( DialogResult.No ).ToArray() );
     }
 
     [Fact]
