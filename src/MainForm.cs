@@ -1471,8 +1471,8 @@ namespace Velravex
                            GetResourceManager().Translate( "APP_TITLE", g_Language ) );
           m_DataModified = false;
           UI_UpdateBackupLocation();
+          return true;
         }
-        return true;
       }else{
         MessageBox.Show( GetResourceManager().Translate( "MSG_INVALID_KEYS", g_Language ), 
                          GetResourceManager().Translate( "APP_TITLE", g_Language ) );
