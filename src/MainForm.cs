@@ -1290,8 +1290,8 @@ namespace Velravex
     /// </summary>
     private void LoadLastLocationsFromRegistry()
     {
-      RegistryKey System    = Registry.CurrentUser.CreateSubKey( "software" );
-      RegistryKey Velravex    = System.CreateSubKey( "velravex");
+      RegistryKey Software  = Registry.CurrentUser.CreateSubKey( "software" );
+      RegistryKey Velravex    = Software.CreateSubKey( "velravex");
       RegistryKey Listeditor   = Velravex.CreateSubKey( "SelreVel" );
 
       m_LastSDCardLocation  = (string)Listeditor.GetValue( "LastSDLocation" );
@@ -1310,20 +1310,20 @@ namespace Velravex
       }
       Listeditor.Close();
       Velravex.Close();
-      System.Close();
+      Software.Close();
     }
 
     private void SaveLastLocationsToRegistry()
     {
-      RegistryKey System    = Registry.CurrentUser.CreateSubKey( "software" );
-      RegistryKey Velravex    = System.CreateSubKey( "velravex");
+      RegistryKey Software  = Registry.CurrentUser.CreateSubKey( "software" );
+      RegistryKey Velravex    = Software.CreateSubKey( "velravex");
       RegistryKey Listeditor   = Velravex.CreateSubKey( "SelreVel" );
       Listeditor.SetValue( "LastSDLocation", m_LastSDCardLocation );
       Listeditor.SetValue( "LastBackupLocation", m_LastBackupLocation );
       Listeditor.SetValue( "Language", g_Language );
       Listeditor.Close();
       Velravex.Close();
-      System.Close();
+      Software.Close();
     }
 
     /// <summary>
