@@ -1433,7 +1433,6 @@ namespace Velravex
             string strLastName     = listView.Items[i].SubItems[2].Text;
             string strCompany      = listView.Items[i].SubItems[3].Text;
             string strKey          = (string)listView.Items[i].Tag;
-            UInt32 CodeKey         = KeyStringToDWORD( strKey );
             strFile2Hash += strKey;
             strText = "";
             strText+= strFirstName;
@@ -1738,9 +1737,7 @@ namespace Velravex
           return "";
         }
 
-        string strRetVal = "";
-        strRetVal += strTest;
-        return strRetVal;
+        return strTest;
       }
       return "";
     }
