@@ -1379,11 +1379,11 @@ namespace Velravex
           if( strLocation[strLocation.Length-1] != '\\' ){
             strLocation += "\\";
           }
-          string FileBuild     = strLocation + "codes.sec";
+          string strFile       = strLocation + "codes.sec";
           string strDir        = strLocation + "metadata";
           string strMetaFile   = strDir      + "\\metadata.txt";
           // write byte code stuff now
-          FileStream tFile = File.Create( FileBuild );
+          FileStream tFile = File.Create( strFile );
           if( tFile != null )
           {
             // write master key first
@@ -1461,8 +1461,8 @@ namespace Velravex
           // The leading three tabs give this line four fields like the others. LoadData finds the
           // checksum as the text after the last tab.
           strText = "\t\t\t" + strFileHash + "\r\n";
-          byte[] TrashBytes = eo.GetBytes( strText );
-          mFile.Write( TrashBytes, 0, TrashBytes.Length );
+          byte[] hashLineBytes = eo.GetBytes( strText );
+          mFile.Write( hashLineBytes, 0, hashLineBytes.Length );
                          
           mFile.Flush();
           mFile.Close();
@@ -1620,18 +1620,18 @@ namespace Velravex
                 }
               }
               bool bFileValid = false;
-              byte[] bytez = eo.GetBytes( strMKeys );
-              byte[] Hashe = Cpsum.ComputeHash( bytez );
-              string hashC = Convert.ToBase64String( Hashe );
+              byte[] byteFile2Hash = eo.GetBytes( strMKeys );
+              byte[] byteFileHash = Cpsum.ComputeHash( byteFile2Hash );
+              string hashC = Convert.ToBase64String( byteFileHash );
 
               // search for end of metadata file
-              string strStart = strMeta;
+              string strTrimmed = strMeta;
               // Trailing line breaks are trimmed so that the last tab in the file is the one
               // before the stored checksum.
-              strStart = strStart.TrimEnd();
-              int lastTab     = strStart.LastIndexOf( "\t" );
+              strTrimmed = strTrimmed.TrimEnd();
+              int lastTab     = strTrimmed.LastIndexOf( "\t" );
               if( lastTab >= 0 ){
-                string hashF = strStart.Substring( lastTab + 1 );
+                string hashF = strTrimmed.Substring( lastTab + 1 );
                 if( String.Compare( hashC, hashF, true ) == 0 ){
                   bFileValid = true;
                 }
@@ -1674,15 +1674,15 @@ namespace Velravex
                                GetResourceManager().Translate( "GRID_VALUE_UNKNOWN", g_Language ),
                                GetResourceManager().Translate( "GRID_VALUE_UNKNOWN", g_Language ), strKey2 );
                 }else{
-                  string strMe = strMeta.Substring( start, end - start );
-                  string[] Fields = strMe.Split( '\t' );
+                  string strLine = strMeta.Substring( start, end - start );
+                  string[] Fields = strLine.Split( '\t' );
                   // Only a line with exactly four tab-separated fields is used. Otherwise start
                   // becomes -1 and the search stops, so this key and every following one get
                   // placeholder names.
                   if( Fields.Length == 4 ){
-                    byte[] bytz = eo.GetBytes( strKey2 + Fields[0] + Fields[1] + Fields[2] );
-                    byte[] Hash = Cpsum.ComputeHash( bytz );
-                    string hash = Convert.ToBase64String( Hash );
+                    byte[] cpBytes = eo.GetBytes( strKey2 + Fields[0] + Fields[1] + Fields[2] );
+                    byte[] cpHash = Cpsum.ComputeHash( cpBytes );
+                    string cpString = Convert.ToBase64String( cpHash );
                     AddGridItem( Fields[0], Fields[1], Fields[2], strKey2 );
                     // jump to next start
                     start = end + 2;
