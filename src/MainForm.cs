@@ -2067,12 +2067,12 @@ namespace Velravex
             string[] langFiles = Directory.GetFiles( strDir );
             for( int j = 0; j < langFiles.Length; j++ )
             {
-              string File = langFiles[j];
+              string FileName = langFiles[j];
               int pos     = langFiles[j].LastIndexOf('\\');
               if( pos >= 0 ){
-                File = langFiles[j].Substring(pos+1);
+                FileName = langFiles[j].Substring(pos+1);
               }
-              System.IO.File.Copy( langFiles[j], dirlang + "\\" + File, true );
+              System.IO.File.Copy( langFiles[j], dirlang + "\\" + FileName, true );
             }
 
             // get path to manuals
@@ -2087,12 +2087,12 @@ namespace Velravex
             string[] ManualFiles = Directory.GetFiles( strDir2 );
             for( int j = 0; j < ManualFiles.Length; j++ )
             {
-              string File = ManualFiles[j];
+              string FileName = ManualFiles[j];
               int pos     = ManualFiles[j].LastIndexOf('\\');
               if( pos >= 0 ){
-                File = ManualFiles[j].Substring(pos+1);
+                FileName = ManualFiles[j].Substring(pos+1);
               }
-              System.IO.File.Copy( ManualFiles[j], dirmanual + "\\" + File, true );
+              System.IO.File.Copy( ManualFiles[j], dirmanual + "\\" + FileName, true );
             }
 
             MessageBox.Show( GetResourceManager().Translate( "MSG_INSTALL_OK", g_Language ),
@@ -2166,14 +2166,14 @@ namespace Velravex
       if( pos >= 0 ){
         string dir = CurrPath.Substring( 0, pos + 1 );
         string manual = dir + "manuals\\help_";
-        string language= manual + g_Language + ".pdf";
+        string manualFile= manual + g_Language + ".pdf";
         try{
-          System.Diagnostics.Process.Start( language );
+          System.Diagnostics.Process.Start( manualFile );
         }catch( Exception ){
           if( String.Compare( g_Language, "EN", true ) != 0 ){
-            language= manual + "EN.pdf";
+            manualFile= manual + "EN.pdf";
             try {
-              System.Diagnostics.Process.Start( language );
+              System.Diagnostics.Process.Start( manualFile );
             }catch( Exception ){
               string strText = GetResourceManager().Translate( "APP_HELP_NOTFOUND", g_Language );
               MessageBox.Show( strText, GetResourceManager().Translate( "APP_TITLE", g_Language ) );
